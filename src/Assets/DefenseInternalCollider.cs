@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DefenseInternalCollider : MonoBehaviour
+{
+    [SerializeField]
+    public Defense defense;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DefenseRadius : MonoBehaviour
+{
+    [SerializeField]
+    public Defense defense;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Tile : MonoBehaviour
+{
+    public int tileSize = 5;
+    public bool clampToGrid = true;
+}
