@@ -41,8 +41,9 @@ public class Horde : Unit
     {
         if (Life - damage * shieldPower <= 0)
         {
+            float absorbed = Life / shieldPower;
             TakeDamage(damage*shieldPower+1);
-            return damage - Life / shieldPower;
+            return damage - absorbed;
         }
         TakeDamage(damage*shieldPower);
         return 0;
