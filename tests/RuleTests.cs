@@ -95,19 +95,20 @@ public class RuleTests
         Game.Play(1);
         Defense bon = Game.Defense("Bon3");
         bon.SetLevel(3);
+        Game.Run("key Digit2", "wait 0.1");
+        Unit numget = GameStatus.Status.currentUnits[0];
+        bon.OnUnitEnterRadius(numget, false);
         bon.Sabotage(2, false);
-        Assert.False(bon.Working);
         Assert.False(bon.canLevelUp);
         Game.Run("wait 1");
         bon.sabotageEnds = Time.time + 2;
         Game.Run("wait 1.5");
-        Assert.True(bon.sabotaged);
+        Assert.Equal(45, numget.Life);
         Game.Run("wait 0.6");
-        Assert.False(bon.sabotaged);
-        Assert.True(bon.Working && bon.canLevelUp);
+        Assert.Equal(45 - 15.5f, numget.Life);
+        Assert.True(bon.canLevelUp);
         bon.Sabotage(1, true);
         Assert.Equal(2, bon.level);
-        Assert.True(bon.Working);
         Game.Run("wait 1.1");
         Assert.Equal(3, bon.level);
     }
