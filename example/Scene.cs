@@ -20,7 +20,7 @@ public static class Scene
     {
         ("NNNNNEEEEEE", "A2 B4 O7 U9", 5, "11000"),
         ("EEEEENNNNNNW", "O1 A3 U6 B8 A10", 8, "11010"),
-        ("NNNEEEENNNEE", "B1 A2 O5 U8 A10", 10, "11110"),
+        ("NNNEEEENNNEE", "B1 A2 O5 U8 A11", 10, "11110"),
         ("EEENNNNEEENN", "A1 U4 O5 B8 A10", 12, "11111"),
         ("NNNNEEEESSSSEEEE", "A2 B5 O6 U9 A10 O14", 15, "11111"),
     };

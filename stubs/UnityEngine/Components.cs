@@ -58,8 +58,8 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public AudioClip lastSound;
-        public bool isPlaying;
+        internal AudioClip lastSound;
+        internal bool isPlaying;
 
         public void Play() { isPlaying = clip != null; }
         public void PlayOneShot(AudioClip sound) { lastSound = sound; }
@@ -153,5 +153,5 @@ namespace UnityEngine.InputSystem
 
 namespace UnityEngine.Animations
 {
-    public class AimConstraint : Behaviour { }
+    internal class Imported { } // Unit.cs imports this namespace and uses nothing of it
 }

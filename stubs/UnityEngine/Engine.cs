@@ -310,10 +310,9 @@ namespace UnityEngine
             bool blocked = button == null || !button.interactable;
             for (Transform t = go == null ? null : go.transform; !(t is null) && !blocked; t = t.parent)
                 blocked = t.GetComponent<CanvasGroup>() is CanvasGroup group && !group.interactable;
-            if (blocked) return path + " is not clickable";
-            Safely(button.onClick.Invoke);
+            if (!blocked) Safely(button.onClick.Invoke);
             Frame();
-            return null;
+            return blocked ? path + " is not clickable" : null;
         }
 
         public static void Press(Key key)

@@ -94,12 +94,12 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public float distance;
+        internal float distance;
     }
 
     public struct LayerMask
     {
-        public int value;
+        internal int value;
         public static implicit operator int(LayerMask mask) { return mask.value; }
         public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
     }
