@@ -272,7 +272,7 @@ namespace UnityEngine
                     bool serializable = type.IsValueType || type == typeof(string) || typeof(Object).IsAssignableFrom(type) || type.IsArray
                         || typeof(UnityEventBase).IsAssignableFrom(type) || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
                     bool engine = t.Assembly == typeof(Engine).Assembly;
-                    if (serializable && !f.IsNotSerialized && (engine || f.IsPublic || f.IsDefined(typeof(SerializeField))))
+                    if (serializable && !f.IsDefined(typeof(NonSerializedAttribute)) && (engine || f.IsPublic || f.IsDefined(typeof(SerializeField))))
                         f.SetValue(to, Remap(f.GetValue(from), map));
                 }
         }
