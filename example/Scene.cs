@@ -52,7 +52,6 @@ public static class Scene
         }
         Button("Back", levelSelect, () => menu.OpenLevelSelect(false));
         CanvasGroup mare = Group("Mare", menuObject, false);
-        Text("About", mare, "Mare: the one who grows the oats.");
         Button("Back", mare, () => menu.Mare(false));
 
         CanvasGroup inGameCanvas = Group("InGame", ui, false);
