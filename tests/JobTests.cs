@@ -35,7 +35,7 @@ public class JobTests
         MainMenu.main.SelectLevel(1);
         Assert.Null(GameObject.Find("World"));
         Game.Run("click UI/Menu/Main/Play", "wait 1", "click UI/Menu/LevelSelect/Level1", "wait 1");
-        Assert.Equal(Engine.Show("World/Cameras/Overhead").Split(' ', 2)[1], Engine.Show("Cameras/Overhead Camera").Split(' ', 3)[2].Split(" |")[0] + "\n");
+        Assert.Equal(GameObject.Find("World/Cameras/Overhead").transform.position, GameObject.Find("Cameras/Overhead Camera").transform.position);
         Assert.Equal("| alpha 1.00 interactable", Game.Top("UI/InGame"));
         Assert.Equal("| text \"60\"", Game.Top("UI/InGame/Info/Bits"));
         Assert.Equal("| text \"Oats collected:  0/5\"", Game.Top("UI/InGame/Info/Oats"));
