@@ -24,14 +24,19 @@ public class Aryl : Unit
         sabotageDuration = 4 + 0.5f * level;
     }
 
+    private List<Defense> OpenTargets // raised and not already sabotaged
+    {
+        get { return possibleTargets.FindAll(d => d != null && d.level > 0 && !d.sabotaged); }
+    }
+
     public bool CanSabotageAny()
     {
-        return possibleTargets.Exists(d => d != null && d.level > 0 && !d.sabotaged);
+        return OpenTargets.Count > 0;
     }
 
     public void RandomSabotage()
     {
-        List<Defense> open = possibleTargets.FindAll(d => d != null && d.level > 0 && !d.sabotaged);
+        List<Defense> open = OpenTargets;
         if (open.Count > 0)
         {
             open[Random.Range(0, open.Count)].Sabotage(sabotageDuration, false);
