@@ -8,12 +8,13 @@ public class BucketFlow : MonoBehaviour // the puddle a bucket pours: hurts the 
 
     public void Affect(Unit unit, bool entering)
     {
-        if (entering && bucket.Working && !affected.Contains(unit))
+        bool hurt = entering && bucket.Working;
+        if (hurt && !affected.Contains(unit))
         {
             affected.Add(unit);
             unit.GainDamageOverTime(bucket);
         }
-        else if ((!entering || !bucket.Working) && affected.Contains(unit))
+        else if (!hurt && affected.Contains(unit))
         {
             affected.Remove(unit);
             unit.EndDOT(bucket);
