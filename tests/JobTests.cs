@@ -127,6 +127,7 @@ public class JobTests
         Unit lyra = GameStatus.Status.currentUnits[0];
         Vector3 death = lyra.transform.position;
         lyra.TakeDamage(1000);
+        lyra.TakeDamage(1000);
         Game.Run("wait 2.1");
         Assert.Equal(2, Game.Count("World/Units", "numlet (Clone)"));
         Assert.All(GameStatus.Status.currentUnits.Where(u => u.kind == Unit.Kind.numlet), u => Assert.True(Vector3.Distance(u.transform.position, death) < 8));

@@ -30,8 +30,9 @@ public class Unit : MonoBehaviour
     {
         get { return life; } 
         set { 
+            bool alive = life > 0;
             life = value;
-            if (life <= 0) Die();
+            if (life <= 0 && alive) Die();
         }
     }
     public RoadFollower Follower
