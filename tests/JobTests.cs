@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// One test for each job of shared/JOBS.md, driven through the start's scene as a person drives it.
+// One test for each thing a player does, driven through the start's scene as a person drives it.
 public class JobTests
 {
     public JobTests() { Game.Start(); }

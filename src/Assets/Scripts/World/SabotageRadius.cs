@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class SabotageRadius : MonoBehaviour // sits around aryl.  finds impont defsnges ti sabotage
+public class SabotageRadius : MonoBehaviour // sits around aryl.  finds defenses to sabotage
 {
     [SerializeField]
     private Aryl aryl;
